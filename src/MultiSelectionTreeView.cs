@@ -242,8 +242,6 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            base.OnMouseDown(e);
-
             TreeNode ClickedNode = GetClickedNode(e.Location);
             if (ClickedNode != null)
             {
@@ -284,6 +282,8 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
                     }
                 }
             }
+
+            base.OnMouseDown(e);
         }
 
         private void UnselectOldParentNode()

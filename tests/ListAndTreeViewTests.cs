@@ -39,6 +39,25 @@ namespace CommonControls.Tests
     public class ListAndTreeViewTests
     {
         [Fact]
+        public void Job7_AClickSelectsOneNodeAndRemovedNodesLeaveTheSelection()
+        {
+            TestTreeView tree = new TestTreeView();
+            TreeNode n1 = new TreeNode("n1"), n2 = new TreeNode("n2"), parent = new TreeNode("p", new[] { n2 });
+            tree.Nodes.AddRange(new[] { n1, parent, new TreeNode("n3") });
+            parent.Expand();
+            Form form = Ui.Show(tree);
+
+            tree.Click(n1);
+            tree.Click(n2);
+            Assert.Equal(new[] { n2 }, tree.SelectedNodes);
+            Assert.Equal(Color.Empty, n1.BackColor);
+
+            parent.Remove();
+            Assert.Empty(tree.SelectedNodes);
+            form.Dispose();
+        }
+
+        [Fact]
         public void Job8_DragsTheSelectedNodesAndDropsOnAnAcceptedTarget()
         {
             TestTreeView tree = new TestTreeView { SelectedDragging = true, AllowDrop = true };
