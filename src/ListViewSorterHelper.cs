@@ -241,10 +241,12 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
 		{
 			DrawButtonBackground(e);
 			// The arrow glyph uses the Marlett font at 90% of the header font size. This font is
-			// allocated on every header paint and not disposed.
-			Font arrowFont = new Font("Marlett", e.Font.Size * 0.9f, FontStyle.Regular);
-			int minTextWidth = DrawText(e, arrowFont);
-			DrawArrow(e, arrowFont, minTextWidth);
+			// allocated on every header paint and disposed after it.
+			using (Font arrowFont = new Font("Marlett", e.Font.Size * 0.9f, FontStyle.Regular))
+			{
+				int minTextWidth = DrawText(e, arrowFont);
+				DrawArrow(e, arrowFont, minTextWidth);
+			}
 			DrawBottomLine(e);
 		}
 

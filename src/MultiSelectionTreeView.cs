@@ -127,6 +127,12 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
                         e.Effect = se.Effect;
                     }
                 }
+                // A refused node or empty space gives back the colors of the last highlighted
+                // target.
+                if (e.Effect == DragDropEffects.None)
+                {
+                    UnselectOldParentNode();
+                }
             }
         }
 
