@@ -23,7 +23,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job1_ShowsTheTreeAndBuildsChildNodesOnExpand()
+        public void ShowsTheTreeAndBuildsChildNodesOnExpand()
         {
             helper.RootElementHandler = new Node("root", null, new Node("a", null, new Node("a1")), new Node("b"));
 
@@ -37,7 +37,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job2_FiltersHideFailingNodesAndShowTheirMatchingDescendants()
+        public void FiltersHideFailingNodesAndShowTheirMatchingDescendants()
         {
             helper.RootElementHandler = new Node("root", null, new Node("a", null, new Node("ax1"), new Node("a2")), new Node("bx"));
             ITreeViewFilter one = new TextFilter("1");
@@ -78,7 +78,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job3_NodesWithOneGroupIdShareOneEntry()
+        public void NodesWithOneGroupIdShareOneEntry()
         {
             Node cs = new Node("Form1.cs", "Form1"), designer = new Node("Form1.Designer.cs", "Form1"), other = new Node("Other");
             helper.RootElementHandler = new Node("root", null, cs, designer, other);
@@ -110,7 +110,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job4_TheTreeFollowsAddedRemovedAndChangedNodes()
+        public void TheTreeFollowsAddedRemovedAndChangedNodes()
         {
             Node a = new Node("a"), b = new Node("b"), root = new Node("root", null, a);
             helper.RootElementHandler = root;
@@ -132,7 +132,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job5_GetTreeNodeAndFindNext()
+        public void GetTreeNodeAndFindNext()
         {
             Node deep = new Node("Deep");
             helper.RootElementHandler = new Node("root", null, new Node("a", null, new Node("b", null, deep)), new Node("c"));
@@ -179,7 +179,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job6_TreeNodeComparerSortsEntriesByTheirFirstNode()
+        public void TreeNodeComparerSortsEntriesByTheirFirstNode()
         {
             tree.TreeViewNodeSorter = new TreeNodeComparer(
                 Comparer<IFilterTreeNode>.Create((x, y) => string.Compare(((Node)x).Name, ((Node)y).Name, StringComparison.Ordinal)));

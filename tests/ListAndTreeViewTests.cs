@@ -12,7 +12,7 @@ namespace CommonControls.Tests
     /// </summary>
     internal class TestTreeView : MultiSelectionTreeView
     {
-        public void Click(TreeNode node)
+        public void ClickNode(TreeNode node)
         {
             OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0));
             OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0));
@@ -20,7 +20,7 @@ namespace CommonControls.Tests
 
         public void Drag(TreeNode node) { OnItemDrag(new ItemDragEventArgs(MouseButtons.Left, node)); }
 
-        public DragEventArgs DragOver(TreeNode target) { DragEventArgs e = Over(target); OnDragOver(e); return e; }
+        public DragEventArgs DragOverNode(TreeNode target) { DragEventArgs e = Over(target); OnDragOver(e); return e; }
 
         public void Drop(TreeNode target) { OnDragDrop(Over(target)); }
 
@@ -39,7 +39,7 @@ namespace CommonControls.Tests
     public class ListAndTreeViewTests
     {
         [Fact]
-        public void Job7_AClickSelectsOneNodeAndRemovedNodesLeaveTheSelection()
+        public void AClickSelectsOneNodeAndRemovedNodesLeaveTheSelection()
         {
             TestTreeView tree = new TestTreeView();
             TreeNode n1 = new TreeNode("n1"), n2 = new TreeNode("n2"), parent = new TreeNode("p", new[] { n2 });
@@ -47,8 +47,8 @@ namespace CommonControls.Tests
             parent.Expand();
             Form form = Ui.Show(tree);
 
-            tree.Click(n1);
-            tree.Click(n2);
+            tree.ClickNode(n1);
+            tree.ClickNode(n2);
             Assert.Equal(new[] { n2 }, tree.SelectedNodes);
             Assert.Equal(Color.Empty, n1.BackColor);
 
@@ -58,7 +58,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job8_DragsTheSelectedNodesAndDropsOnAnAcceptedTarget()
+        public void DragsTheSelectedNodesAndDropsOnAnAcceptedTarget()
         {
             TestTreeView tree = new TestTreeView { SelectedDragging = true, AllowDrop = true };
             tree.Nodes.AddRange(new[] { new TreeNode("n1"), new TreeNode("n2"), new TreeNode("n3") });
@@ -66,7 +66,7 @@ namespace CommonControls.Tests
             TreeNode n1 = tree.Nodes[0], n2 = tree.Nodes[1];
             ICollection<TreeNode> dragged = null;
             TreeNode droppedOn = null;
-            tree.ItemsDrag += (s, e) => dragged = ((MultiItemDragEventArgs)e).Items;
+            tree.ItemsDrag += (s, e) => dragged = e.Items;
             tree.SelectedDragOver += (s, e) => { if (e.SelectedNode != n1) e.Effect = DragDropEffects.Move; };
             tree.SelectedDragDrop += (s, e) => droppedOn = e.SelectedNode;
 
@@ -74,8 +74,8 @@ namespace CommonControls.Tests
             tree.Drag(n1);
             Assert.Equal(new[] { n1 }, dragged);
 
-            Assert.Equal(DragDropEffects.None, tree.DragOver(n1).Effect);
-            Assert.Equal(DragDropEffects.Move, tree.DragOver(n2).Effect);
+            Assert.Equal(DragDropEffects.None, tree.DragOverNode(n1).Effect);
+            Assert.Equal(DragDropEffects.Move, tree.DragOverNode(n2).Effect);
             Assert.Equal(SystemColors.Highlight, n2.BackColor);
 
             tree.Drop(n2);
@@ -85,7 +85,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job9_HeaderClicksSortAscendingThenDescendingAndNumbersAsNumbers()
+        public void HeaderClicksSortAscendingThenDescendingAndNumbersAsNumbers()
         {
             TestListView list = new TestListView { View = View.Details };
             list.Columns.Add("Name");

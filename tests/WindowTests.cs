@@ -23,7 +23,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job10_InnerWindowShowsItsTitleAndTurnsActiveWhenEntered()
+        public void InnerWindowShowsItsTitleAndTurnsActiveWhenEntered()
         {
             TextBox inside, outside = new TextBox();
             InnerWindow window = Window("Tree", out inside);
@@ -40,7 +40,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job11_FocusManagerKeepsOnlyTheLastEnteredWindowActive()
+        public void FocusManagerKeepsOnlyTheLastEnteredWindowActive()
         {
             TextBox first, second;
             InnerWindow one = Window("one", out first), two = Window("two", out second);
@@ -60,7 +60,7 @@ namespace CommonControls.Tests
         }
 
         [Fact]
-        public void Job12_WindowsMenuListsTheWindowsAndCollapsesAndExpandsTheirPanels()
+        public void WindowsMenuListsTheWindowsAndCollapsesAndExpandsTheirPanels()
         {
             TextBox unused;
             SplitContainer split = new SplitContainer { Dock = DockStyle.Fill };
