@@ -10,7 +10,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
     /// them supplies text and image, and its children are rebuilt from the filter nodes' children,
     /// skipping filtered ones but keeping their matching descendants.
     /// </summary>
-    [DebuggerDisplay("IFastTreeNode: {(this as torneTec.FlexRayMM.GUI.CommonControls.IFastTreeNode).Text}, Children: {(this as torneTec.FlexRayMM.GUI.InternalDesign.ElementHandlerTreeView.FastTreeView.IFastTreeNode).Children.Count}")]
+    [DebuggerDisplay("IFastTreeNode: {(this as torneTec.FlexRayMM.GUI.CommonControls.IFastTreeNode).Text}, Children: {(this as torneTec.FlexRayMM.GUI.CommonControls.IFastTreeNode).Children.Count}")]
     internal class FilterFastTreeNode : IFastTreeNode, IDisposable
     {
         private IList<IFilterTreeNode> parentFilterTreeNodes;
@@ -47,7 +47,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
                 ConnectWithAllFilterTreeNodeEvents(filterNode);
                 // Children are synchronized before ContentChanged is raised, so listeners see the
                 // finished child list.
-                SynchonizeChildrenOfFilterTreeNode(filterNode);
+                SynchronizeChildrenOfFilterTreeNode(filterNode);
                 OnContentChanged();
             }
         }
@@ -101,7 +101,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
 
                 foreach (IFilterTreeNode filterNode in parentFilterTreeNodes)
                 {
-                    SynchonizeChildrenOfFilterTreeNode(filterNode);
+                    SynchronizeChildrenOfFilterTreeNode(filterNode);
                 }
 
                 // The cast holds because only FilterFastTreeNode instances are ever added to
@@ -214,10 +214,10 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
             if (!filteredFilterTreeNodes.Contains(elementHandler))
             {
                 filteredFilterTreeNodes.Add(elementHandler);
-                ConnectWithEFilterTreeNodeChildEvents(elementHandler);
+                ConnectWithFilterTreeNodeChildEvents(elementHandler);
             }
 
-            SynchonizeChildrenOfFilterTreeNode(elementHandler);
+            SynchronizeChildrenOfFilterTreeNode(elementHandler);
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
 
         private void ConnectWithAllFilterTreeNodeEvents(IFilterTreeNode filterTreeNode)
         {
-            ConnectWithEFilterTreeNodeChildEvents(filterTreeNode);
+            ConnectWithFilterTreeNodeChildEvents(filterTreeNode);
             filterTreeNode.ContentChanged += elementHandler_ContentChanged;
         }
 
@@ -412,13 +412,13 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
             filterTreeNode.ContentChanged -= elementHandler_ContentChanged;
         }
 
-        private void ConnectWithEFilterTreeNodeChildEvents(IFilterTreeNode filterTreeNode)
+        private void ConnectWithFilterTreeNodeChildEvents(IFilterTreeNode filterTreeNode)
         {
             filterTreeNode.ChildElementAddedEvent += elementHandler_ChildElementAddedEvent;
             filterTreeNode.ChildElementRemovedEvent += elementHandler_ChildElementRemovedEvent;
         }
 
-        private void SynchonizeChildrenOfFilterTreeNode(IFilterTreeNode filterTreeNode)
+        private void SynchronizeChildrenOfFilterTreeNode(IFilterTreeNode filterTreeNode)
         {
             foreach (IFilterTreeNode elementHandler in filterTreeNode.Children)
             {

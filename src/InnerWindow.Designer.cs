@@ -30,7 +30,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
             resources.ApplyResources(this.CaptionLabel, "CaptionLabel");
             this.CaptionLabel.ForeColor = System.Drawing.SystemColors.InactiveCaptionText;
             this.CaptionLabel.Name = "CaptionLabel";
-            this.CaptionLabel.MouseDown += new System.Windows.Forms.MouseEventHandler(this.CaptionPanel_MouseDown);
+            this.CaptionLabel.MouseDown += new System.Windows.Forms.MouseEventHandler(this.CaptionLabel_MouseDown);
             // 
             // InnerWindow
             // 

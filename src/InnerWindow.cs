@@ -51,7 +51,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
         /// Clicking the caption label focuses the control, which raises Enter and marks this window
         /// active.
         /// </summary>
-        private void CaptionPanel_MouseDown(Object sender, MouseEventArgs e)
+        private void CaptionLabel_MouseDown(Object sender, MouseEventArgs e)
         {
             this.Focus();
         }
