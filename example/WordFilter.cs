@@ -16,10 +16,10 @@ namespace Example
             this.word = word;
         }
 
-        public bool isTrue(IFilterTreeNode EHandler, out bool checkChildrenIfFalse)
+        public bool isTrue(IFilterTreeNode filterTreeNode, out bool checkChildrenIfFalse)
         {
             checkChildrenIfFalse = true;
-            return ((FileNode)EHandler).Name.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0;
+            return ((FileNode)filterTreeNode).Name.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0;
         }
     }
 }

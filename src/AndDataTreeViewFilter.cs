@@ -23,7 +23,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
         /// When the node fails, its children are checked only if every failing filter asks for
         /// it, since only then can a descendant pass them all.
         /// </summary>
-        public bool isTrue(IFilterTreeNode EHandler, out bool checkChildrenIfFalse)
+        public bool isTrue(IFilterTreeNode filterTreeNode, out bool checkChildrenIfFalse)
         {
             bool result = true;
             checkChildrenIfFalse = true;
@@ -31,7 +31,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
             foreach (ITreeViewFilter filter in filters)
             {
                 bool checkChildren;
-                if (!filter.isTrue(EHandler, out checkChildren))
+                if (!filter.isTrue(filterTreeNode, out checkChildren))
                 {
                     result = false;
                     checkChildrenIfFalse = checkChildrenIfFalse && checkChildren;

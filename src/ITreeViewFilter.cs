@@ -6,6 +6,6 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
         /// True if the node passes. When false, checkChildrenIfFalse says whether children still
         /// get tested.
         /// </summary>
-        bool isTrue(IFilterTreeNode EHandler, out bool checkChildrenIfFalse);
+        bool isTrue(IFilterTreeNode filterTreeNode, out bool checkChildrenIfFalse);
     }
 }

@@ -73,10 +73,10 @@ namespace CommonControls.Tests
             this.checkChildren = checkChildren;
         }
 
-        public bool isTrue(IFilterTreeNode EHandler, out bool checkChildrenIfFalse)
+        public bool isTrue(IFilterTreeNode filterTreeNode, out bool checkChildrenIfFalse)
         {
             checkChildrenIfFalse = checkChildren;
-            return ((Node)EHandler).Name.Contains(text);
+            return ((Node)filterTreeNode).Name.Contains(text);
         }
     }
 
