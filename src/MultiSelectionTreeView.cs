@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using System.Collections;
-using System.Runtime.CompilerServices;
 
 using SystemColors = System.Drawing.SystemColors;
 using Color = System.Drawing.Color;
@@ -21,7 +19,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
         /// Ordered selection. It also paints and unpaints node colors, so node BackColor doubles as
         /// the selection marker.
         /// </summary>
-        private MultiSelectCollection m_MS;
+        private MultiSelectCollection m_SelectedNodes;
         /// <summary>
         /// One-shot mode set by key and mouse handlers and read by the next OnBeforeSelect, which
         /// always resets it to Single.
@@ -38,7 +36,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
 
         public MultiSelectionTreeView()
         {
-            m_MS = new MultiSelectCollection(this);
+            m_SelectedNodes = new MultiSelectCollection(this);
             Mode = SelectionState.Single;
             selectedDragging = false;
         }
@@ -50,15 +48,15 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
             {
                 // An emptied tree drops every stale entry. Otherwise, nodes removed from this tree
                 // are pruned before the collection is handed out.
-                if (Nodes.Count == 0 && m_MS.Count > 0)
+                if (Nodes.Count == 0 && m_SelectedNodes.Count > 0)
                 {
-                    m_MS.Clear();
+                    m_SelectedNodes.Clear();
                 }
                 else
                 {
-                    m_MS.CheckAllAndRefresh();
+                    m_SelectedNodes.CheckAllAndRefresh();
                 }
-                return m_MS;
+                return m_SelectedNodes;
             }
         }
 
@@ -101,7 +99,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
             base.OnItemDrag(e);
 
             // Snapshot, so handlers see a fixed list even if selection changes during the drag.
-            ICollection<TreeNode> nodes = new List<TreeNode>(m_MS);
+            ICollection<TreeNode> nodes = new List<TreeNode>(m_SelectedNodes);
             OnItemsDrag(new MultiItemDragEventArgs(e.Button, (TreeNode)e.Item, nodes));
         }
 
@@ -203,8 +201,8 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
 
             if (Mode == SelectionState.Single)
             {
-                m_MS.Clear();
-                m_MS.Add(e.Node);
+                m_SelectedNodes.Clear();
+                m_SelectedNodes.Add(e.Node);
             }
             else if (Mode == SelectionState.MultiCntr)
             {
@@ -212,11 +210,11 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
                 // toggles it off.
                 if (e.Node.BackColor == Color.Empty)
                 {
-                    m_MS.Add(e.Node);
+                    m_SelectedNodes.Add(e.Node);
                 }
                 else
                 {
-                    m_MS.Remove(e.Node);
+                    m_SelectedNodes.Remove(e.Node);
                     // Cancel keeps the native selection off the node just removed. AfterSelect is
                     // still raised with a null node so listeners refresh.
                     e.Cancel = true;
@@ -225,7 +223,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
             }
             else if (Mode == SelectionState.MultiShift)
             {
-                m_MS.ClearAllAndAddShift(e.Node);
+                m_SelectedNodes.ClearAllAndAddShift(e.Node);
             }
 
             Mode = SelectionState.Single;
@@ -306,7 +304,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
         {
             // Reference comparison. Repeated DragOver on the same node must not overwrite the
             // saved colors with highlight colors.
-            if ((object)LastSelectedParentTreeNode != (object)Node)
+            if (LastSelectedParentTreeNode != Node)
             {
                 UnselectOldParentNode();
 
@@ -411,7 +409,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
                 if (item != null)
                 {
                     MakeWhite(item);
-                    if ((object)ShiftStartTreeNode == (object)item)
+                    if (ShiftStartTreeNode == item)
                     {
                         this.ShiftStartTreeNode = null;
                     }
@@ -481,7 +479,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
                     List.Clear();
                     // Walks visible order only. EndNode must be reachable through expanded nodes
                     // from BeginNode, which Compare ordering ensures for visible nodes.
-                    for (TreeNode Node = BeginNode; (object)Node != (object)EndNode; Node = GetNextOpenNode(Node, true))
+                    for (TreeNode Node = BeginNode; Node != EndNode; Node = GetNextOpenNode(Node, true))
                     {
                         List.Add(Node);
                         MakeBlue(Node);
@@ -498,7 +496,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
                 {
                     // Keeps only nodes still attached to this tree. Removal here skips MakeWhite,
                     // since the node is gone from the view.
-                    if ((object)List[i].TreeView == (object)Parent)
+                    if (List[i].TreeView == Parent)
                     {
                         i++;
                     }
@@ -507,7 +505,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
                         List.RemoveAt(i);
                     }
                 }
-                if (ShiftStartTreeNode != null && (object)ShiftStartTreeNode.TreeView != (object)Parent)
+                if (ShiftStartTreeNode != null && ShiftStartTreeNode.TreeView != Parent)
                 {
                     ShiftStartTreeNode = null;
                 }
@@ -575,7 +573,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
             {
                 if (A.Level == B.Level)
                 {
-                    if ((object)A.Parent == (object)B.Parent)
+                    if (A.Parent == B.Parent)
                     {
                         // Same parent: sibling indices decide, e.g. indexes 2 and 5 give -3.
                         return A.Index - B.Index;
