@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace torneTec.FlexRayMM.GUI.CommonControls
@@ -69,7 +68,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
             filters.Clear();
         }
 
-        public System.Collections.Generic.ICollection<ITreeViewFilter> Filters
+        public ICollection<ITreeViewFilter> Filters
         {
             get { return filters.AsReadOnly(); }
         }
@@ -150,7 +149,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
 
         private IFilterTreeNode GetNearestNonFilteredParent(IFilterTreeNode filterTreeNode)
         {
-            //  check if filterRootNode is null to avoit unnecessary actions
+            //  check if filterRootNode is null to avoid unnecessary actions
             if (filterRootNode == null)
             {
                 return null;

@@ -35,7 +35,7 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
         /// Each filter node is returned only once even when it sits in several selected entries;
         /// capacity is twice the node count to limit rehashing.
         /// </summary>
-        public static ICollection<IFilterTreeNode> GetElementHandlers(System.Collections.Generic.ICollection<System.Windows.Forms.TreeNode> nodes)
+        public static ICollection<IFilterTreeNode> GetElementHandlers(ICollection<System.Windows.Forms.TreeNode> nodes)
         {
             IDictionary<IFilterTreeNode, IFilterTreeNode> filterTreeNodes = 
                 new Dictionary<IFilterTreeNode, IFilterTreeNode>(nodes.Count * 2);

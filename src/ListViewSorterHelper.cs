@@ -321,10 +321,8 @@ namespace torneTec.FlexRayMM.GUI.CommonControls
 		/// </summary>
 		private void DrawArrow(DrawListViewColumnHeaderEventArgs e, Font arrowFont, int minTextWidth)
 		{
-			Rectangle arrowBounds;
-			Rectangle eBounds = e.Bounds;
 			//we just give the arrow the rest of the space we still have to the right
-			arrowBounds = new Rectangle(eBounds.X + minTextWidth, e.Bounds.Y, e.Bounds.Width - minTextWidth, e.Bounds.Height);
+			Rectangle arrowBounds = new Rectangle(e.Bounds.X + minTextWidth, e.Bounds.Y, e.Bounds.Width - minTextWidth, e.Bounds.Height);
 			//from MSDN: Marlett: Displays many classic Windows operating system user interface elements,
 			//such as the glyphs for the title bars and interior buttons for ListView.
 			TextRenderer.DrawText(e.Graphics, GetSortingString(e), arrowFont, arrowBounds, SystemColors.ControlDark,
